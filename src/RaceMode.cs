@@ -322,8 +322,8 @@ namespace MyFirstGame
                 {
 
                     DrawLine(spriteBatch, blank, 14, new Color(12, 12, 56, 255),
-                                        position: toS(lp.pos, 1, 1),
-                                        position2: toS(wp.pos, 1, 1));
+                                        point1: toS(lp.pos, 1, 1),
+                                        point2: toS(wp.pos, 1, 1));
                 }
                 lp = wp;
             }
