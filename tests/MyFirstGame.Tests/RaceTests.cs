@@ -1,0 +1,181 @@
+using System.Linq;
+using Xunit;
+
+namespace MyFirstGame.Tests
+{
+    /// <summary>
+    /// Race mode, played in the game's window. An engine at game position (x, y) is drawn centred
+    /// on (240 + 240x, 520 - 240y).
+    /// </summary>
+    public class RaceTests
+    {
+        const int bottom_row = 760;
+        const int restart_x = 45;
+        const int reverse_x = 167;
+        const int play_x = 312;
+        const int stop_x = 434;
+
+        /// <summary>
+        /// With this engine alone, switched on at frame 0, the craft clears track 0 at frame 958.
+        /// </summary>
+        const string finishing_engine = "-0.35,0,-10,1";
+        const int finishing_engine_x = 156;
+        const int finish_frame = 958;
+
+        static readonly string default_save = GameRun.save_text(9999, "-0.65,-0.4,0,0.3", "0.65,-0.4,0,0.3",
+                                                                "0.6,-0,-90,0.2", "-0.6,-0,90,0.2");
+
+        [Fact]
+        public void start_shows_the_window_and_escape_quits_with_the_default_save()
+        {
+            using (GameRun game = new GameRun())
+            {
+                Assert.Contains("WIDTH=480\nHEIGHT=800", game.window_size());
+                game.quit();
+                Assert.Equal(default_save, System.IO.File.ReadAllText(game.save_path()));
+            }
+        }
+
+        [Fact]
+        public void a_save_is_loaded_and_written_back_and_a_bad_save_gives_the_defaults()
+        {
+            string save = GameRun.save_text(1234, "0.25,0.5,45,0.4", "-0.5,-0.25,-30,0.6");
+            using (GameRun game = GameRun.seeded(save))
+            {
+                game.quit();
+                Assert.Equal(save, System.IO.File.ReadAllText(game.save_path()));
+
+                System.IO.File.WriteAllText(game.save_path(), "x\n");
+                using (GameRun again = new GameRun(game.data_home))
+                {
+                    again.quit();
+                    Assert.Equal(default_save, System.IO.File.ReadAllText(again.save_path()));
+                }
+            }
+        }
+
+        [Fact]
+        public void a_finished_run_records_its_time_and_a_better_time_is_kept()
+        {
+            foreach (int best in new[] { 9999, 900 })
+            {
+                using (GameRun game = GameRun.seeded(GameRun.save_text(best, finishing_engine)))
+                {
+                    game.click(finishing_engine_x, 520);
+                    game.click(play_x, bottom_row);
+                    game.wait_until(24);
+                    game.quit();
+                    Assert.Equal(System.Math.Min(best, finish_frame), game.best_time(0));
+                }
+            }
+        }
+
+        [Fact]
+        public void a_paused_run_stands_still_and_records_when_played_on()
+        {
+            using (GameRun game = GameRun.seeded(GameRun.save_text(9999, finishing_engine)))
+            {
+                game.click(finishing_engine_x, 520);
+                game.click(play_x, bottom_row);
+                game.wait_until(6);
+                game.click(play_x, bottom_row);
+                game.wait_until(16);
+                byte[] paused = game.screenshot();
+                // Past the time at which the run would have finished.
+                game.wait_until(22);
+                Assert.Equal(0, GameRun.differing_pixels(paused, game.screenshot()));
+                game.click(play_x, bottom_row);
+                game.wait_until(38);
+                game.quit();
+                Assert.Equal(finish_frame, game.best_time(0));
+            }
+        }
+
+        [Fact]
+        public void restart_goes_back_to_frame_0_with_the_engines_set_there()
+        {
+            using (GameRun game = GameRun.seeded(GameRun.save_text(9999, finishing_engine)))
+            {
+                game.click(finishing_engine_x, 520);
+                game.click(play_x, bottom_row);
+                game.wait_until(6);
+                // Switched off mid-run: the rest of the run is simulated again without it.
+                game.click(finishing_engine_x, 520);
+                game.click(restart_x, bottom_row);
+                game.click(play_x, bottom_row);
+                game.wait_until(30);
+                game.quit();
+                Assert.Equal(finish_frame, game.best_time(0));
+            }
+        }
+
+        [Fact]
+        public void reverse_plays_back_to_frame_0_and_pressed_again_stops()
+        {
+            using (GameRun game = new GameRun())
+            {
+                game.click(84, 616);
+                game.wait_until(16);
+                byte[] frame_0 = game.screenshot();
+                game.click(play_x, bottom_row);
+                game.wait_until(19);
+                game.click(reverse_x, bottom_row);
+                game.wait_until(20);
+                game.click(reverse_x, bottom_row);
+                byte[] stopped = game.screenshot();
+                game.wait_until(21.5);
+                Assert.Equal(0, GameRun.differing_pixels(stopped, game.screenshot()));
+                Assert.True(GameRun.differing_pixels(frame_0, stopped) > 1000);
+
+                game.click(reverse_x, bottom_row);
+                game.wait_until(25);
+                // Path markers already played through are drawn in another shade.
+                Assert.InRange(GameRun.differing_pixels(frame_0, game.screenshot()), 0, 500);
+            }
+        }
+
+        [Fact]
+        public void stop_stops_the_run()
+        {
+            using (GameRun game = new GameRun())
+            {
+                game.click(84, 616);
+                game.wait_until(16);
+                byte[] frame_0 = game.screenshot();
+                game.click(play_x, bottom_row);
+                game.wait_until(18);
+                game.click(stop_x, bottom_row);
+                byte[] stopped = game.screenshot();
+                game.wait_until(20);
+                Assert.Equal(0, GameRun.differing_pixels(stopped, game.screenshot()));
+                Assert.True(GameRun.differing_pixels(frame_0, stopped) > 1000);
+            }
+        }
+
+        [Fact]
+        public void next_track_shows_the_next_way_points_and_eight_come_back_to_track_0()
+        {
+            using (GameRun game = new GameRun())
+            {
+                game.wait_until(9);
+                // Track 0 ends at (20, 40), drawn at (400, 200); track 1 ends at (-20, 20), drawn at (80, 360).
+                Assert.True(is_way_point(game.pixel(400, 200)));
+                Assert.False(is_way_point(game.pixel(80, 360)));
+
+                game.click(382, 47);
+                Assert.False(is_way_point(game.pixel(400, 200)));
+                Assert.True(is_way_point(game.pixel(80, 360)));
+
+                for (int i = 0; i < 7; i++)
+                    game.click(382, 47);
+                Assert.True(is_way_point(game.pixel(400, 200)));
+                Assert.False(is_way_point(game.pixel(80, 360)));
+            }
+        }
+
+        static bool is_way_point(byte[] rgb)
+        {
+            return rgb[1] > 180 && rgb[0] < 100 && rgb[2] < 100;
+        }
+    }
+}
