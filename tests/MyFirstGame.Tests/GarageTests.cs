@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace MyFirstGame.Tests
@@ -80,21 +81,23 @@ namespace MyFirstGame.Tests
         [Fact]
         public void previous_and_next_select_the_nearest_engine_to_the_left_and_right()
         {
-            using (GameRun game = new GameRun())
+            // The nearest engine stands between others in the list, on either side.
+            string save = GameRun.save_text(9999, "0,0,0,0.1", "0.5,0,0,0.1", "0.2,0,0,0.1",
+                                            "0.6,0,0,0.1", "-0.3,0,0,0.1");
+            using (GameRun game = GameRun.seeded(save))
             {
                 open_garage(game);
                 game.click(next_x, bottom_row);
-                game.click(next_x, bottom_row);
-                // Selected: the engine at 0.6.
+                // Selected: the engine at 0.2.
                 game.click(rotation_column, plus_row, 300);
+                game.click(next_x, bottom_row);
+                game.click(next_x, bottom_row);
                 game.click(previous_x, bottom_row);
-                // Selected: the engine at -0.6.
+                // Selected: the engine at 0.5.
                 game.click(rotation_column, minus_row, 300);
                 leave_and_quit(game);
-                Assert.Equal(0f, game.engine(0)[2]);
-                Assert.Equal(0f, game.engine(1)[2]);
-                Assert.True(game.engine(2)[2] > -90);
-                Assert.True(game.engine(3)[2] < 90);
+                Assert.Equal(new[] { 0f, -1f, 1f, 0f, 0f },
+                             new[] { 0, 1, 2, 3, 4 }.Select(i => (float)System.Math.Sign(game.engine(i)[2])));
             }
         }
 
