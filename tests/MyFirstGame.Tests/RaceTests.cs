@@ -54,15 +54,25 @@ namespace MyFirstGame.Tests
             }
         }
 
+        /// <summary>
+        /// Starts from a save of the finishing engine alone with the given best time for track 0,
+        /// switches the engine on at frame 0 and plays.
+        /// </summary>
+        static GameRun play_finishing_run(int best)
+        {
+            GameRun game = GameRun.seeded(GameRun.save_text(best, finishing_engine));
+            game.click(finishing_engine_x, 520);
+            game.click(play_x, bottom_row);
+            return game;
+        }
+
         [Fact]
         public void a_finished_run_records_its_time_and_a_better_time_is_kept()
         {
             foreach (int best in new[] { 9999, 900 })
             {
-                using (GameRun game = GameRun.seeded(GameRun.save_text(best, finishing_engine)))
+                using (GameRun game = play_finishing_run(best))
                 {
-                    game.click(finishing_engine_x, 520);
-                    game.click(play_x, bottom_row);
                     game.wait_until(24);
                     game.quit();
                     Assert.Equal(System.Math.Min(best, finish_frame), game.best_time(0));
@@ -73,10 +83,8 @@ namespace MyFirstGame.Tests
         [Fact]
         public void a_paused_run_stands_still_and_records_when_played_on()
         {
-            using (GameRun game = GameRun.seeded(GameRun.save_text(9999, finishing_engine)))
+            using (GameRun game = play_finishing_run(9999))
             {
-                game.click(finishing_engine_x, 520);
-                game.click(play_x, bottom_row);
                 game.wait_until(6);
                 game.click(play_x, bottom_row);
                 game.wait_until(16);
@@ -94,10 +102,8 @@ namespace MyFirstGame.Tests
         [Fact]
         public void restart_goes_back_to_frame_0_with_the_engines_set_there()
         {
-            using (GameRun game = GameRun.seeded(GameRun.save_text(9999, finishing_engine)))
+            using (GameRun game = play_finishing_run(9999))
             {
-                game.click(finishing_engine_x, 520);
-                game.click(play_x, bottom_row);
                 game.wait_until(6);
                 // Switched off mid-run: the rest of the run is simulated again without it.
                 game.click(finishing_engine_x, 520);
@@ -109,23 +115,38 @@ namespace MyFirstGame.Tests
             }
         }
 
+        /// <summary>
+        /// Switches an engine on at frame 0, waits until the texts are gone, takes frame 0's view and
+        /// plays.
+        /// </summary>
+        static byte[] play_from_frame_0(GameRun game)
+        {
+            game.click(84, 616);
+            game.wait_until(16);
+            byte[] frame_0 = game.screenshot();
+            game.click(play_x, bottom_row);
+            return frame_0;
+        }
+
+        static void assert_stands_still_away_from(byte[] frame_0, GameRun game)
+        {
+            byte[] stopped = game.screenshot();
+            System.Threading.Thread.Sleep(1500);
+            Assert.Equal(0, GameRun.differing_pixels(stopped, game.screenshot()));
+            Assert.True(GameRun.differing_pixels(frame_0, stopped) > 1000);
+        }
+
         [Fact]
         public void reverse_plays_back_to_frame_0_and_pressed_again_stops()
         {
             using (GameRun game = new GameRun())
             {
-                game.click(84, 616);
-                game.wait_until(16);
-                byte[] frame_0 = game.screenshot();
-                game.click(play_x, bottom_row);
+                byte[] frame_0 = play_from_frame_0(game);
                 game.wait_until(19);
                 game.click(reverse_x, bottom_row);
                 game.wait_until(20);
                 game.click(reverse_x, bottom_row);
-                byte[] stopped = game.screenshot();
-                game.wait_until(21.5);
-                Assert.Equal(0, GameRun.differing_pixels(stopped, game.screenshot()));
-                Assert.True(GameRun.differing_pixels(frame_0, stopped) > 1000);
+                assert_stands_still_away_from(frame_0, game);
 
                 game.click(reverse_x, bottom_row);
                 game.wait_until(25);
@@ -139,16 +160,10 @@ namespace MyFirstGame.Tests
         {
             using (GameRun game = new GameRun())
             {
-                game.click(84, 616);
-                game.wait_until(16);
-                byte[] frame_0 = game.screenshot();
-                game.click(play_x, bottom_row);
+                byte[] frame_0 = play_from_frame_0(game);
                 game.wait_until(18);
                 game.click(stop_x, bottom_row);
-                byte[] stopped = game.screenshot();
-                game.wait_until(20);
-                Assert.Equal(0, GameRun.differing_pixels(stopped, game.screenshot()));
-                Assert.True(GameRun.differing_pixels(frame_0, stopped) > 1000);
+                assert_stands_still_away_from(frame_0, game);
             }
         }
 
