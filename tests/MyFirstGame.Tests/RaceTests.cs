@@ -87,7 +87,7 @@ namespace MyFirstGame.Tests
             {
                 game.wait_until(6);
                 game.click(play_x, bottom_row);
-                game.wait_until(16);
+                game.wait_until(17);
                 byte[] paused = game.screenshot();
                 // Past the time at which the run would have finished.
                 game.wait_until(22);
@@ -122,7 +122,7 @@ namespace MyFirstGame.Tests
         static byte[] play_from_frame_0(GameRun game)
         {
             game.click(84, 616);
-            game.wait_until(16);
+            game.wait_until(17);
             byte[] frame_0 = game.screenshot();
             game.click(play_x, bottom_row);
             return frame_0;
@@ -142,14 +142,14 @@ namespace MyFirstGame.Tests
             using (GameRun game = new GameRun())
             {
                 byte[] frame_0 = play_from_frame_0(game);
-                game.wait_until(19);
-                game.click(reverse_x, bottom_row);
                 game.wait_until(20);
+                game.click(reverse_x, bottom_row);
+                game.wait_until(21);
                 game.click(reverse_x, bottom_row);
                 assert_stands_still_away_from(frame_0, game);
 
                 game.click(reverse_x, bottom_row);
-                game.wait_until(25);
+                game.wait_until(26);
                 // Path markers already played through are drawn in another shade.
                 Assert.InRange(GameRun.differing_pixels(frame_0, game.screenshot()), 0, 500);
             }
@@ -161,7 +161,7 @@ namespace MyFirstGame.Tests
             using (GameRun game = new GameRun())
             {
                 byte[] frame_0 = play_from_frame_0(game);
-                game.wait_until(18);
+                game.wait_until(19);
                 game.click(stop_x, bottom_row);
                 assert_stands_still_away_from(frame_0, game);
             }
@@ -172,7 +172,7 @@ namespace MyFirstGame.Tests
         {
             using (GameRun game = new GameRun())
             {
-                game.wait_until(9);
+                game.wait_until(10);
                 // Track 0 ends at (20, 40), drawn at (400, 200); track 1 ends at (-20, 20), drawn at (80, 360).
                 Assert.True(is_way_point(game.pixel(400, 200)));
                 Assert.False(is_way_point(game.pixel(80, 360)));
