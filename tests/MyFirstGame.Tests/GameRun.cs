@@ -159,11 +159,6 @@ namespace MyFirstGame.Tests
             }
         }
 
-        public byte[] pixel(int x, int y)
-        {
-            return screenshot().Skip((y * 480 + x) * 3).Take(3).ToArray();
-        }
-
         public static int differing_pixels(byte[] a, byte[] b)
         {
             int count = 0;

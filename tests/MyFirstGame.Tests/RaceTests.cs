@@ -173,24 +173,26 @@ namespace MyFirstGame.Tests
             using (GameRun game = new GameRun())
             {
                 game.wait_until(10);
-                // Track 0 ends at (20, 40), drawn at (400, 200); track 1 ends at (-20, 20), drawn at (80, 360).
-                Assert.True(is_way_point(game.pixel(400, 200)));
-                Assert.False(is_way_point(game.pixel(80, 360)));
+                Assert.Equal(new[] { true, false }, way_points_at_track_ends(game));
 
                 game.click(382, 47);
-                Assert.False(is_way_point(game.pixel(400, 200)));
-                Assert.True(is_way_point(game.pixel(80, 360)));
+                Assert.Equal(new[] { false, true }, way_points_at_track_ends(game));
 
                 for (int i = 0; i < 7; i++)
                     game.click(382, 47);
-                Assert.True(is_way_point(game.pixel(400, 200)));
-                Assert.False(is_way_point(game.pixel(80, 360)));
+                Assert.Equal(new[] { true, false }, way_points_at_track_ends(game));
             }
         }
 
-        static bool is_way_point(byte[] rgb)
+        /// <summary>
+        /// Whether a way point is drawn at track 0's end, (20, 40) drawn at (400, 200), and at track
+        /// 1's end, (-20, 20) drawn at (80, 360), in one screenshot.
+        /// </summary>
+        static bool[] way_points_at_track_ends(GameRun game)
         {
-            return rgb[1] > 180 && rgb[0] < 100 && rgb[2] < 100;
+            byte[] view = game.screenshot();
+            return new[] { (x: 400, y: 200), (x: 80, y: 360) }.Select(p => (p.y * 480 + p.x) * 3)
+                .Select(i => view[i + 1] > 180 && view[i] < 100 && view[i + 2] < 100).ToArray();
         }
     }
 }
