@@ -160,7 +160,10 @@ namespace MyFirstGame
         }
         public void Draw(SpriteBatch s_b, double b_power, double t_power, Vector2 speed, Vector2 thrust, float ship_rot_angle)
         {
-            Texture2D t = create_texture(gd, b_power, t_power);
+            // The last frame's texture is released before a new one is built.
+            if (texture != null)
+                texture.Dispose();
+            Texture2D t = texture = create_texture(gd, b_power, t_power);
 
             draw_thrust(s_b, thrust);
 

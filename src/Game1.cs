@@ -10,6 +10,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 using System.IO.IsolatedStorage;
 using System.IO;
+using System.Globalization;
 #endregion
 
 namespace MyFirstGame
@@ -37,6 +38,7 @@ namespace MyFirstGame
         public float button_offset = 40f;
 
         private bool esc_down = false;
+        private bool back_down = false;
 
         /// <summary>
         /// The first branch always runs because bSuccess starts false, so the mode is set windowed
@@ -118,10 +120,10 @@ namespace MyFirstGame
                         {
                             String engine_str = load_file_reader.ReadLine();
                             String[] engine_params = engine_str.Split(new char[] { ',' });
-                            Vector2 pos = new Vector2((float)(Convert.ToDouble(engine_params[0])), 
-                                                      (float)(Convert.ToDouble(engine_params[1])));
-                            float dir = (float)(Convert.ToDouble(engine_params[2]));
-                            float power_fraction = (float)(Convert.ToDouble(engine_params[3]));
+                            Vector2 pos = new Vector2((float)(Convert.ToDouble(engine_params[0], CultureInfo.InvariantCulture)), 
+                                                      (float)(Convert.ToDouble(engine_params[1], CultureInfo.InvariantCulture)));
+                            float dir = (float)(Convert.ToDouble(engine_params[2], CultureInfo.InvariantCulture));
+                            float power_fraction = (float)(Convert.ToDouble(engine_params[3], CultureInfo.InvariantCulture));
                             Engine engine = new Engine(pos,
                                                       dir,
                                                       power_fraction,
@@ -138,6 +140,9 @@ namespace MyFirstGame
             }
             catch
             {
+                // Drops what was read before the failure, so the defaults are not added on top.
+                engines.Clear();
+                high_scores.Clear();
                 // Default layout: two engines at dir 0 and power 0.3, then a pair at dir -90 and
                 // 90 with power 0.2; only the last X and Y set before each Add take effect.
                 Vector2 pos = new Vector2(-0.65f, -0.4f);
@@ -200,8 +205,9 @@ namespace MyFirstGame
             GamePadState state = GamePad.GetState(PlayerIndex.One);
             GamePadButtons buttons = state.Buttons;
 
-            // The Back button leaves the garage and saves, or quits from the race.
-            if (buttons.Back == ButtonState.Pressed)
+            // The Back button leaves the garage and saves, or quits from the race. It acts on the
+            // press only, so a held button does not go on to quit from the race.
+            if (buttons.Back == ButtonState.Pressed && !this.back_down)
             {
                 if (this.current_mode == this.garage_mode)
                 {
@@ -211,6 +217,7 @@ namespace MyFirstGame
                 else
                     Exit();
             }
+            this.back_down = (buttons.Back == ButtonState.Pressed);
 
             // Escape acts on release, not on press, so one keypress causes only one switch.
             if (Keyboard.GetState().IsKeyDown(Keys.Escape))
@@ -280,11 +287,10 @@ namespace MyFirstGame
                 save_file_writer.WriteLine(this.engines.Count.ToString());
                 foreach (Engine engine in this.engines)
                 {
-                    // Values are written with ToString and read with Convert, both using the
-                    // current culture, so a comma decimal separator would add extra fields to the
-                    // line.
-                    String engine_str = engine.pos.X.ToString() + "," + engine.pos.Y.ToString() + ","; 
-                    engine_str +=  engine.dir.ToString() + "," + engine.power_fraction.ToString();
+                    // Values are written and read in the invariant culture, so a comma decimal
+                    // separator never adds extra fields to the line.
+                    String engine_str = engine.pos.X.ToString(CultureInfo.InvariantCulture) + "," + engine.pos.Y.ToString(CultureInfo.InvariantCulture) + ","; 
+                    engine_str +=  engine.dir.ToString(CultureInfo.InvariantCulture) + "," + engine.power_fraction.ToString(CultureInfo.InvariantCulture);
                     save_file_writer.WriteLine(engine_str);
                 }
                 foreach (int high_score in this.high_scores)

@@ -99,7 +99,9 @@ namespace MyFirstGame
 
             circle_widget = new CircleWidget(GraphicsDevice, redline_texture, whiteline_texture, cg_screen_pos);
             sel_marker = new SelectionMarker(GraphicsDevice, redline_texture, whiteline_texture, cg_screen_pos);
-            // Replaces the sprite batch made above; only this second one is used afterwards.
+            // Replaces the sprite batch made above, which is released; only this second one is
+            // used afterwards.
+            spriteBatch.Dispose();
             spriteBatch = new SpriteBatch(GraphicsDevice);
             Font1 = Content.Load<SpriteFont>("Jokerman");
             FontPos = new Vector2(10, 52);

@@ -105,6 +105,7 @@ namespace MyFirstGame
 
 
 
+            spriteBatch.Dispose();
             spriteBatch = new SpriteBatch(GraphicsDevice);
             Font1 = Content.Load<SpriteFont>("Jokerman");
             FontPos = new Vector2((float)200.0, (float)20.0);

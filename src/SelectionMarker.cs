@@ -104,9 +104,11 @@ namespace MyFirstGame
 
         public void Draw(SpriteBatch s_b, Vector2 pos, float scale)
         {
-            // A new texture is built on every call, so each frame allocates one on the graphics
-            // device.
-            Texture2D proceduralTexture = create_texture((double)scale);
+            // A new texture is built on every call; the one from the call before is released
+            // first.
+            if (texture != null)
+                texture.Dispose();
+            Texture2D proceduralTexture = texture = create_texture((double)scale);
             Color c = new Color(255, 255, 255);
             s_b.Draw(proceduralTexture, pos, c);
         }

@@ -24,11 +24,12 @@ namespace MyFirstGame.Tests
         private string window;
         private Stopwatch since_start = Stopwatch.StartNew();
 
-        public GameRun(string data_home = null)
+        public GameRun(string data_home = null, string locale = "C.UTF-8")
         {
             this.data_home = data_home ?? Directory.CreateTempSubdirectory().FullName;
             ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + game_dll + "\"");
             info.Environment["XDG_DATA_HOME"] = this.data_home;
+            info.Environment["LC_ALL"] = locale;
             process = Process.Start(info);
             // The game opens and closes a hidden window before its own; a search can fail while
             // that one goes away, so it is tried again.

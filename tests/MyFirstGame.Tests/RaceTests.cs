@@ -45,6 +45,13 @@ namespace MyFirstGame.Tests
                 game.quit();
                 Assert.Equal(save, System.IO.File.ReadAllText(game.save_path()));
 
+                // A locale whose decimal separator is a comma reads and writes the same save.
+                using (GameRun german = new GameRun(game.data_home, "de_DE.UTF-8"))
+                {
+                    german.quit();
+                    Assert.Equal(save, System.IO.File.ReadAllText(german.save_path()));
+                }
+
                 System.IO.File.WriteAllText(game.save_path(), "x\n");
                 using (GameRun again = new GameRun(game.data_home))
                 {
