@@ -148,7 +148,7 @@ namespace MyFirstGame
                     if (e.is_inside(m) && e.is_selected)
                     {
                         dragging = true;
-                        drag_origin = new Vector2((float)m.X, (float)m.Y);
+                        drag_origin = new Vector2(m.X, m.Y);
                     }
                 }
                 can_press = false;

@@ -48,7 +48,7 @@ namespace MyFirstGame
             float angle = (float)Math.Atan2(point2.Y - point1.Y, point2.X - point1.X);
             float length = Vector2.Distance(point1, point2);
 
-            Vector2 distance = new Vector2((float)Math.Cos((double)angle), (float)Math.Sin((double)angle));
+            Vector2 distance = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
 
             int start_distance = 30;
 

@@ -108,7 +108,7 @@ namespace MyFirstGame
             spriteBatch.Dispose();
             spriteBatch = new SpriteBatch(GraphicsDevice);
             Font1 = Content.Load<SpriteFont>("Jokerman");
-            FontPos = new Vector2((float)200.0, (float)20.0);
+            FontPos = new Vector2(200.0f, 20.0f);
             status = status_value.INIT;
             // Called with a new GameTime, so track_change_time starts at zero and selects track 0.
             cycle_track(new GameTime());
@@ -277,13 +277,13 @@ namespace MyFirstGame
 
         public override void Draw(GameTime gameTime, GraphicsDevice GraphicsDevice)
         {
-            float xs = (float)screen_height;
+            float xs = screen_height;
             float ys = (float)(xs + cg.Y * screen_width / scaled_height
                                     - screen_width / 2.0);
             GraphicsDevice.Clear(Color.Black);
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
             spriteBatch.Draw(bg_texture, new
-                Vector2((float)0.0, (float)0.0), Color.White);
+                Vector2(0.0f, 0.0f), Color.White);
             spriteBatch.End();
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
             MouseState mouse = Mouse.GetState();
@@ -356,7 +356,7 @@ namespace MyFirstGame
                 spriteBatch.Draw(arrow_texture, toS(game_states[i].pos, 0, 0),
                     null, c,
                         (float)game_states[i].rot_angle, arrow_scale, Vector2.One, SpriteEffects.None,
-                          (float)0.0);
+                          0.0f);
                 i = i + arrow_interval;
             }
             spriteBatch.End();
@@ -394,7 +394,7 @@ namespace MyFirstGame
             double w = game_states[now].rot_speed / 0.25;
             double torque_meter = (get_current_torque() / 1000) *
                                   (2 * Math.PI);
-            Vector2 CENTER = new Vector2((int)(cross_texture.Width / 2), 0);
+            Vector2 CENTER = new Vector2(cross_texture.Width / 2, 0);
 
             circle_widget.Draw(spriteBatch, w,
                                torque_meter, game_states[now].speed, current_thrust, (float)game_states[now].rot_angle);
@@ -420,7 +420,7 @@ namespace MyFirstGame
                 {
                     Vector2 new_record_pos = new Vector2(28, 160);
                     spriteBatch.DrawString(Font1, "New Record!!!",
-                   new_record_pos, Color.Gold, (float)0.0, ZERO, (float)1.0, SpriteEffects.None, (float)0.5);
+                   new_record_pos, Color.Gold, 0.0f, ZERO, 1.0f, SpriteEffects.None, 0.5f);
                 }
             }
             else
@@ -439,7 +439,7 @@ namespace MyFirstGame
             if (pos_text.Length == 3) pos_text = "0" + pos_text;
 
             spriteBatch.DrawString(Font1, pos_text,
-                   FontPos, pos_color, (float)0.0, ZERO, (float)1.0, SpriteEffects.None, (float)0.5);
+                   FontPos, pos_color, 0.0f, ZERO, 1.0f, SpriteEffects.None, 0.5f);
             spriteBatch.End();
             spriteBatch.Begin(SpriteSortMode.Immediate,
                               BlendState.AlphaBlend);
@@ -451,7 +451,7 @@ namespace MyFirstGame
             {
 
                 spriteBatch.Draw(title_texture, new
-                Vector2((float)0.0, (float)0.0), Color.White);
+                Vector2(0.0f, 0.0f), Color.White);
                 recently_cycled_track = true;
                 track_change_time = gameTime.TotalGameTime.TotalSeconds;
             }
@@ -460,8 +460,8 @@ namespace MyFirstGame
                 FontPos.X = 48;
                 FontPos.Y = 668;
                 spriteBatch.DrawString(Font1, "visit us at www.play-racing.example",
-                FontPos, Color.Gold, (float)0.0, ZERO, (float)0.50, SpriteEffects.None,
-                            (float)0.1);
+                FontPos, Color.Gold, 0.0f, ZERO, 0.50f, SpriteEffects.None,
+                            0.1f);
 
             }
 
@@ -691,119 +691,119 @@ namespace MyFirstGame
                 way_points.Add(new WayPoint(wp));
                 way_points[0].activated = false;
 
-                wp.X = (float)-5;
-                wp.Y = (float)20;
+                wp.X = -5f;
+                wp.Y = 20f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)-10;
-                wp.Y = (float)0;
+                wp.X = -10f;
+                wp.Y = 0f;
                 way_points.Add(new WayPoint(wp));
 
             }
             else if (current_track_id == 3)
             {
-                wp.X = (float)0;
-                wp.Y = (float)0;
+                wp.X = 0f;
+                wp.Y = 0f;
                 way_points.Add(new WayPoint(wp));
                 way_points[0].activated = false;
 
-                wp.X = (float)0;
-                wp.Y = (float)20;
+                wp.X = 0f;
+                wp.Y = 20f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)-20;
-                wp.Y = (float)20;
+                wp.X = -20f;
+                wp.Y = 20f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)-20;
-                wp.Y = (float)0;
+                wp.X = -20f;
+                wp.Y = 0f;
                 way_points.Add(new WayPoint(wp));
 
             }
             else if (current_track_id == 4)
             {
-                wp.X = (float)0;
-                wp.Y = (float)0;
+                wp.X = 0f;
+                wp.Y = 0f;
                 way_points.Add(new WayPoint(wp));
                 way_points[0].activated = false;
 
-                wp.X = (float)0;
-                wp.Y = (float)20;
+                wp.X = 0f;
+                wp.Y = 20f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)20;
-                wp.Y = (float)40;
+                wp.X = 20f;
+                wp.Y = 40f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)20;
-                wp.Y = (float)60;
+                wp.X = 20f;
+                wp.Y = 60f;
                 way_points.Add(new WayPoint(wp));
 
             }
             else if (current_track_id == 5)
             {
-                wp.X = (float)0;
-                wp.Y = (float)0;
+                wp.X = 0f;
+                wp.Y = 0f;
                 way_points.Add(new WayPoint(wp));
                 way_points[0].activated = false;
 
-                wp.X = (float)0;
-                wp.Y = (float)20;
+                wp.X = 0f;
+                wp.Y = 20f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)-20;
-                wp.Y = (float)20;
+                wp.X = -20f;
+                wp.Y = 20f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)-20;
-                wp.Y = (float)40;
+                wp.X = -20f;
+                wp.Y = 40f;
                 way_points.Add(new WayPoint(wp));
 
             }
             else if (current_track_id == 6)
             {
-                wp.X = (float)0;
-                wp.Y = (float)0;
+                wp.X = 0f;
+                wp.Y = 0f;
                 way_points.Add(new WayPoint(wp));
                 way_points[0].activated = false;
 
-                wp.X = (float)0;
-                wp.Y = (float)20;
+                wp.X = 0f;
+                wp.Y = 20f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)-20;
-                wp.Y = (float)20;
+                wp.X = -20f;
+                wp.Y = 20f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)-40;
-                wp.Y = (float)0;
+                wp.X = -40f;
+                wp.Y = 0f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)-40;
-                wp.Y = (float)-20;
+                wp.X = -40f;
+                wp.Y = -20f;
                 way_points.Add(new WayPoint(wp));
             }
             else if (current_track_id == 7)
             {
-                wp.X = (float)0;
-                wp.Y = (float)0;
+                wp.X = 0f;
+                wp.Y = 0f;
                 way_points.Add(new WayPoint(wp));
                 way_points[0].activated = false;
 
-                wp.X = (float)0;
-                wp.Y = (float)20;
+                wp.X = 0f;
+                wp.Y = 20f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)20;
-                wp.Y = (float)40;
+                wp.X = 20f;
+                wp.Y = 40f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)40;
-                wp.Y = (float)40;
+                wp.X = 40f;
+                wp.Y = 40f;
                 way_points.Add(new WayPoint(wp));
 
-                wp.X = (float)40;
-                wp.Y = (float)20;
+                wp.X = 40f;
+                wp.Y = 20f;
                 way_points.Add(new WayPoint(wp));
             }
         }

@@ -28,7 +28,7 @@ namespace MyFirstGame
 
         public Vector2 get_pos()
         {
-            Vector2 pos = new Vector2((float)this.x_pos, (float)this.y_pos);
+            Vector2 pos = new Vector2(this.x_pos, this.y_pos);
             return pos;
         }
 
@@ -37,7 +37,7 @@ namespace MyFirstGame
             // The ring test compares squared lengths, so no square root is needed; a point exactly
             // on either radius counts as off the ring.
             int r_sq = x * x + y * y;
-            double r = Math.Sqrt((double)r_sq);
+            double r = Math.Sqrt(r_sq);
             bool on = r_sq >= r_out * r_out || r_sq <= r_in * r_in ? false : true;
             if (on)
                 return true;
@@ -53,7 +53,7 @@ namespace MyFirstGame
         {
             // Side length in pixels, e.g. scale 0.5 gives 50; the field keeps this last built
             // size.
-            width = (int)((float)circle_widget_width * scale);
+            width = (int)(circle_widget_width * scale);
             Texture2D proceduralTexture = new Texture2D(this.gd, width, width);
             Color[] colorData = new Color[width * width];
             int x;
@@ -96,8 +96,8 @@ namespace MyFirstGame
             this.gd = gd;
             // Half the widget size shifts a draw position so the widget is centred on the given
             // point.
-            this.texture_offset.X = (float)(circle_widget_width/2);
-            this.texture_offset.Y = (float)(circle_widget_width/2);
+            this.texture_offset.X = circle_widget_width/2;
+            this.texture_offset.Y = circle_widget_width/2;
             this.cg_screen_pos = cg_screen_pos - this.texture_offset;
             this.center = cg_screen_pos;
         }
@@ -108,7 +108,7 @@ namespace MyFirstGame
             // first.
             if (texture != null)
                 texture.Dispose();
-            Texture2D proceduralTexture = texture = create_texture((double)scale);
+            Texture2D proceduralTexture = texture = create_texture(scale);
             Color c = new Color(255, 255, 255);
             s_b.Draw(proceduralTexture, pos, c);
         }
@@ -119,11 +119,11 @@ namespace MyFirstGame
         /// </summary>
         public void draw_thrust(SpriteBatch s_b, Vector2 thrust)
         {
-            double thrust_x = (double)thrust.X;
-            double thrust_y = (double)thrust.Y;
-            double r = (double)thrust.Length();
+            double thrust_x = thrust.X;
+            double thrust_y = thrust.Y;
+            double r = thrust.Length();
             Vector2 size = new Vector2(0.7f, 100f * (float)r / 500f);
-            Vector2 origin = new Vector2((float)(this.whiteline_texture.Width / 2), (float)(this.whiteline_texture.Height / 2));
+            Vector2 origin = new Vector2(this.whiteline_texture.Width / 2, this.whiteline_texture.Height / 2);
             double line_angle;
             // Acos only yields 0 to pi, so the sign of X picks the side and gives the full circle
             // of angles.
