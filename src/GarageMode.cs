@@ -48,7 +48,6 @@ namespace MyFirstGame
             // Bottom row buttons sit in a strip button_offset tall at the screen bottom; delete is
             // right-aligned 92 pixels from the edge.
             newButton = new Button(GraphicsDevice, 0, (int)screen_height - (int)button_offset, 92, (int)screen_height, false);
-            int race_width = (int)(screen_width * 2f) / 3 - 20;
             prevButton = new Button(GraphicsDevice, 95, (int)screen_height - (int)button_offset, 144, (int)screen_height, false);
             nextButton = new Button(GraphicsDevice, 240, (int)screen_height - (int)button_offset, 144, (int)screen_height, false);
             deleteButton = new Button(GraphicsDevice, (int)screen_width - 92, (int)screen_height - (int)button_offset, 92, (int)screen_height, false);
@@ -78,8 +77,6 @@ namespace MyFirstGame
             // Centre of gravity in game units; the screen position of the cross and the widget are
             // derived from it once here, so changing cg later does not move them.
             cg = new Vector2(0f, -0f);
-            // Create real position
-            Vector2 edit_area_origin = new Vector2(-0.8f, -0.4f);
             float edit_area_bottom = screen_height - button_offset;
             float cross_size = 50;
 
@@ -407,11 +404,6 @@ namespace MyFirstGame
 
         public override void Draw(GameTime gameTime, GraphicsDevice GraphicsDevice)
         {
-            float num = screen_height;
-            // Unlike the cg_y formula in LoadContent, this divides by scaled_height instead of
-            // scaled_width.
-            float num_ = num + cg.Y * screen_width / scaled_height - screen_width / 2f;
-
             GraphicsDevice.Clear(Color.Black);
             // Background is drawn in its own batch so it is always behind the text and engines
             // drawn in later batches.
@@ -424,12 +416,6 @@ namespace MyFirstGame
             spriteBatch.End();
             spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend);
 
-            MouseState ms = Mouse.GetState();
-            
-            Vector2 test_vec = current_pos;
-
-            string tx;
-            tx = ms.X.ToString() + "," + ms.Y.ToString();
             Vector2 thrust = get_current_thrust();
 
             // Uses the first selected engine for the readouts, or engine 0 when none is selected;
@@ -476,37 +462,23 @@ namespace MyFirstGame
             setOutput(power_fraction);
             spriteBatch.DrawString(Font1, s, FontPos + 2*Offset4, Color.Orange, 0, cp, 0.8f, SpriteEffects.None, 0.5f);
 
-            Vector2 cp7 = new Vector2(10, num - screen_height / 2);
-            Vector2 cp3n = new Vector2(470, num - screen_height / 2);
-
-            cp7 = new Vector2(240, 10);
-            cp3n = new Vector2(240, 790);
-
-            Vector2 test_origin = new Vector2(45, 45);
-            int i = 0;
+            Vector2 engine_origin = new Vector2(45, 45);
 
             spriteBatch.End();
 
             spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend);
 
-            Vector2 rotOrigin = new Vector2(30, 0.7f);
-
             spriteBatch.End();
 
             spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend);
-
-            i = 0;
 
             foreach (Engine e in engines) // Draw all of the engines
             {
-                float o;
                 if (e.is_on)
                 {
-                    o = 1.0f;
                     c = Color.White;
                 }
                 else {
-                    o = 0.5f;
                     c = Color.Black;
                 }
 
@@ -521,19 +493,15 @@ namespace MyFirstGame
                     sel_marker.Draw(spriteBatch, pos_t, e.scale);
                 }
 
-                spriteBatch.Draw(engine_texture, e.get_screen_pos(), null, c, e.get_rot_angle(), test_origin, e.scale, SpriteEffects.None, 1.0f);
-
-                i = i + 1;
+                spriteBatch.Draw(engine_texture, e.get_screen_pos(), null, c, e.get_rot_angle(), engine_origin, e.scale, SpriteEffects.None, 1.0f);
             }
 
-            double f_t = 0;
             // Torque total is divided by 1000 and multiplied by 2π before the widget draws it.
             double cur_torque = get_current_torque() / 1000 * 2 * Math.PI;
-            Vector2 zero_vec = Vector2.Zero;
 
             Vector2 cross_origin = new Vector2(cross_texture.Width / 2, 0);
 
-            circle_widget.Draw(spriteBatch, f_t, cur_torque, zero_vec, thrust, 0);
+            circle_widget.Draw(spriteBatch, 0, cur_torque, Vector2.Zero, thrust, 0);
 
             spriteBatch.Draw(cross_texture, cg_screen_pos, null, Color.White, 0, cross_origin, Vector2.One, SpriteEffects.None, 1.0f);
 

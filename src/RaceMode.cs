@@ -40,7 +40,6 @@ namespace MyFirstGame
 
             backButton = new Button(GraphicsDevice, 0, (int)screen_height - (int)button_offset,
                                     92, (int)screen_height, false);
-            int center_spacing = (int)(screen_width * 2f) / 3 - 20;
 
             stepBackButton = new Button(GraphicsDevice, 95, (int)screen_height - (int)button_offset,
                                     144, (int)screen_height, false);
@@ -277,32 +276,18 @@ namespace MyFirstGame
 
         public override void Draw(GameTime gameTime, GraphicsDevice GraphicsDevice)
         {
-            float xs = screen_height;
-            float ys = (float)(xs + cg.Y * screen_width / scaled_height
-                                    - screen_width / 2.0);
             GraphicsDevice.Clear(Color.Black);
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
             spriteBatch.Draw(bg_texture, new
                 Vector2(0.0f, 0.0f), Color.White);
             spriteBatch.End();
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
-            MouseState mouse = Mouse.GetState();
-            Vector2 position = current_pos;
-            string mystr = Convert.ToString(mouse.X) + "," + Convert.ToString(mouse.Y);
             Vector2 current_thrust = get_current_thrust();
-            string debug_text = "x:" + Convert.ToString(status);
-            string text1 = "Vx:" + speed.X.ToString("F4") + " ,Vy:" + speed.Y.ToString("F4") + " ,R:" + rot_speed.ToString("F4");
-            string text3 = "x:" + current_pos.X.ToString("F4") + " ,y:" + current_pos.Y.ToString("F4") + " ,a:" + rot_angle.ToString("F4");
             Vector2 ZERO = new Vector2(0f, 0f);
-            Vector2 pulse_bonus = new Vector2(0f, 20.0f);
 
             FontPos.X = 162;
             FontPos.Y = 5;
-            Vector2 lb1 = new Vector2(10.0f, xs - screen_height / 2);
-            Vector2 lb2 = new Vector2(470, xs - screen_height / 2);
-            lb1 = new Vector2(240.0f, 10.0f);
-            lb2 = new Vector2(240, 790);
-            Vector2 ROCKET_POS = new Vector2(45.0f, 45.0f);
+            Vector2 engine_origin = new Vector2(45.0f, 45.0f);
 
             int i = 0;
             WayPoint lp = null;
@@ -372,20 +357,17 @@ namespace MyFirstGame
             i = 0;
             foreach (Engine e in engines)
             {
-                float factor;
                 Color c;
                 if (game_states[now].engines[i])
                 {
-                    factor = 1.0f;
                     c = Color.White;
                 }
                 else
                 {
-                    factor = 0.75f;
                     c = Color.Black;
                 }
                 spriteBatch.Draw(engine_texture, e.get_screen_pos(),
-                        null, c, e.get_rot_angle(), ROCKET_POS, e.scale,
+                        null, c, e.get_rot_angle(), engine_origin, e.scale,
                            SpriteEffects.None, 1);
                 i++;
             }
@@ -496,7 +478,6 @@ namespace MyFirstGame
 
         void update_position(GameTime gameTime)
         {
-            int init_c = 0;
             torq = 0.0;
             // Torque is summed once from the engines' current settings and reused for every new
             // state. Engine switches only take effect on frames whose states are regenerated after
@@ -529,16 +510,13 @@ namespace MyFirstGame
             double x_acc = thX/mass * linear_factor;
             double y_acc = thY/mass * linear_factor;
 
-            double dx = x_acc;
-            double dy = y_acc;
-
             GameState gs = new GameState();
             // Angular speed changes by torque / momI * dt, with the sign inverted. With momI = 4.4
             // * mass = 4400 and torque 1000, that is about 0.0038 rad/s per frame.
             gs.rot_speed = game_states[c - 1].rot_speed - (torq / momI) * linear_factor;
 
-            gs.speed.X = game_states[c - 1].speed.X + (float)dx;
-            gs.speed.Y = game_states[c - 1].speed.Y + (float)dy;
+            gs.speed.X = game_states[c - 1].speed.X + (float)x_acc;
+            gs.speed.Y = game_states[c - 1].speed.Y + (float)y_acc;
             // The new speed is applied before the position update (semi-implicit Euler). Swapping
             // these two steps would change every precomputed path.
             gs.pos = game_states[c - 1].pos + gs.speed * (float)linear_factor;
@@ -578,7 +556,6 @@ namespace MyFirstGame
 			game_states.Add(gs);
 			rot_angle = game_states[now].rot_angle;
 			current_pos = game_states[now].pos;
-            init_c++;
             }
 
             // Reaching next_way_point_id == way_points.Count means every waypoint is cleared. now
@@ -599,9 +576,8 @@ namespace MyFirstGame
             foreach(Engine e in engines)
             {
                 int i = engines.IndexOf(e);
-                var j = game_states[now];
 
-			    e.is_on = j.engines[i];
+			    e.is_on = game_states[now].engines[i];
             }
         }
 
@@ -624,7 +600,7 @@ namespace MyFirstGame
             // The angle is 0, so this rotation is the identity and only the cg offset applies.
             double angle = 0.0;
             temp.X = (float)(rel_pos.X * Math.Cos(angle) - rel_pos.Y * Math.Sin(angle) + cg.X * game_width/2);
-            temp.Y = (float)(rel_pos.X * Math.Sin(angle) + rel_pos.Y * Math.Cos(angle) + cg.Y * game_width/2);;
+            temp.Y = (float)(rel_pos.X * Math.Sin(angle) + rel_pos.Y * Math.Cos(angle) + cg.Y * game_width/2);
             rel_pos.X = screen_width/2 - x_offset + temp.X * screen_width/ game_width;
             rel_pos.Y =  screen_height - button_offset - screen_width/2
                                   - y_offset - temp.Y * screen_height/ game_height;
