@@ -81,9 +81,6 @@ namespace MyFirstGame
             int r_out = width / 2;
             int r_in = width / 3;
 
-            int width_out_sqr = r_out * r_out;
-            int width_in_sqr = r_in * r_in;
-
             int x_output;
 
             for (int x = 0; x < width; x++)
@@ -105,13 +102,13 @@ namespace MyFirstGame
                     Color c;
                     if (is_on(x_t, y_t, b_power, r_in, r_out))
                     {
-                        c = new Color(255, 0, 0, 255);
+                        c = Color.Red;
                     }
                     else
                     {
                         // Pixels outside the arc stay fully transparent so only the ring shows
                         // over the scene.
-                        c = new Color(0, 0, 0, 0);
+                        c = Color.Transparent;
                     }
                     bgdata[y * width + x_output] = c;
                 }
@@ -135,8 +132,7 @@ namespace MyFirstGame
                     // Insetting both radii by 5 keeps the thrust arc as a thinner band inside the
                     // red ring, at radii 38 to 45 for width 100.
                     if (is_on(x_t, y_t, t_power, r_in + 5, r_out - 5)) {
-                        Color c = new Color(255, 255, 0, 255);
-                        bgdata[y * width + x_output] = c;
+                        bgdata[y * width + x_output] = Color.Yellow;
                     }
                 }
             }
@@ -163,12 +159,12 @@ namespace MyFirstGame
             // The last frame's texture is released before a new one is built.
             if (texture != null)
                 texture.Dispose();
-            Texture2D t = texture = create_texture(gd, b_power, t_power);
+            texture = create_texture(gd, b_power, t_power);
 
             draw_thrust(s_b, thrust);
 
 
-            s_b.Draw(t, cg_screen_pos, Color.White);
+            s_b.Draw(texture, cg_screen_pos, Color.White);
 
             // The line is scaled by 10 pixels per unit of speed, so a speed of 5 draws a 50-pixel
             // line.
@@ -215,8 +211,7 @@ namespace MyFirstGame
                 angle = -Math.Acos(y / r);
             }
 
-            Color c = new Color(255, 255, 0, 255);
-            s_b.Draw(whiteline_texture, center, null, c, (float)angle - (float)Math.PI, line_offset, temp_vec, SpriteEffects.None, 0.0f);
+            s_b.Draw(whiteline_texture, center, null, Color.Yellow, (float)angle - (float)Math.PI, line_offset, temp_vec, SpriteEffects.None, 0.0f);
         }
     }
 }

@@ -39,12 +39,9 @@ namespace MyFirstGame
             double th = MathHelper.ToRadians(dir - 90); //th is measured with respect to the -ve x axis
             cos_th = Math.Cos(th);
             sin_th = Math.Sin(th);
-            
-            double cos_th1 = Math.Cos(th);
-            double sin_th1 = Math.Sin(th);
             // Signed lever arm of the thrust about cg. For dir = 0, th is -90 degrees, so this
             // reduces to pos.X - cg.X. An engine 0.5 right of cg gives an arm of 0.5.
-            torque_arm = -(pos.X - cg.X) * sin_th1 - (pos.Y - cg.Y) * cos_th1;
+            torque_arm = -(pos.X - cg.X) * sin_th - (pos.Y - cg.Y) * cos_th;
             // Cube root keeps the buttons of weak engines large enough to tap. For example, a
             // fraction of 0.125 gives 1.5 * 0.5 = 0.75.
             scale = 1.5f * (float)(Math.Pow(power_fraction, (1 / 3.0)));
@@ -70,10 +67,7 @@ namespace MyFirstGame
             double th = MathHelper.ToRadians(dir - 90); //th is measured with respect to the -ve x axis
             cos_th = Math.Cos(th);
             sin_th = Math.Sin(th);
-
-            double cos_th1 = Math.Cos(th);
-            double sin_th1 = Math.Sin(th);
-            torque_arm = -(pos.X - cg.X) * sin_th1 - (pos.Y - cg.Y) * cos_th1;
+            torque_arm = -(pos.X - cg.X) * sin_th - (pos.Y - cg.Y) * cos_th;
             scale = 1.5f * (float)(Math.Pow(power_fraction, (1 / 3.0)));
             power = power_fraction * max_power;
         }
@@ -138,8 +132,7 @@ namespace MyFirstGame
         /// </summary>
         public bool is_inside(MouseState ms)
         {
-            float s_y = 0.0f;
-            float sq_dist = (screen_pos.X - ms.X) * (screen_pos.X - ms.X) + (screen_pos.Y - (ms.Y + s_y)) * (screen_pos.Y - (ms.Y + s_y));
+            float sq_dist = (screen_pos.X - ms.X) * (screen_pos.X - ms.X) + (screen_pos.Y - ms.Y) * (screen_pos.Y - ms.Y);
             // Hit radius is half the scaled texture width. A scale of 1.5 gives 90 * 1.5 / 2 =
             // 67.5 px.
             float r_sq = texture_width * texture_width * scale * scale / 4;
@@ -153,8 +146,7 @@ namespace MyFirstGame
         }
         public bool process_click(MouseState ms)
         {
-            float s_y = 0.0f;
-            float sq_dist = (screen_pos.X - ms.X) * (screen_pos.X - ms.X) + (screen_pos.Y - (ms.Y + s_y)) * (screen_pos.Y - (ms.Y + s_y));
+            float sq_dist = (screen_pos.X - ms.X) * (screen_pos.X - ms.X) + (screen_pos.Y - ms.Y) * (screen_pos.Y - ms.Y);
             float r_sq = texture_width * texture_width * scale * scale / 4;
 
             if (sq_dist < r_sq)
@@ -172,8 +164,7 @@ namespace MyFirstGame
         /// </summary>
         public bool process_click(MouseState ms, double time_down)
         {
-            float s_y = 0.0f;
-            float sq_dist = (screen_pos.X - ms.X) * (screen_pos.X - ms.X) + (screen_pos.Y - (ms.Y + s_y)) * (screen_pos.Y - (ms.Y + s_y));
+            float sq_dist = (screen_pos.X - ms.X) * (screen_pos.X - ms.X) + (screen_pos.Y - ms.Y) * (screen_pos.Y - ms.Y);
             float r_sq = texture_width * texture_width * scale * scale / 4;
 
             if (sq_dist < r_sq)

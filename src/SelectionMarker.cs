@@ -28,8 +28,7 @@ namespace MyFirstGame
 
         public Vector2 get_pos()
         {
-            Vector2 pos = new Vector2(this.x_pos, this.y_pos);
-            return pos;
+            return new Vector2(this.x_pos, this.y_pos);
         }
 
         private bool is_on(int x, int y, int r_in, int r_out)
@@ -37,7 +36,6 @@ namespace MyFirstGame
             // The ring test compares squared lengths, so no square root is needed; a point exactly
             // on either radius counts as off the ring.
             int r_sq = x * x + y * y;
-            double r = Math.Sqrt(r_sq);
             bool on = r_sq >= r_out * r_out || r_sq <= r_in * r_in ? false : true;
             if (on)
                 return true;
@@ -61,8 +59,6 @@ namespace MyFirstGame
             int center = width / 2;
             int r_in = width / 2 - 3;
             int r_out = width / 2;
-            int r_in_sq = r_in * r_in;
-            int r_out_sq = center * center;
 
             for (x = 0; x < width; x++)
             {
@@ -72,13 +68,12 @@ namespace MyFirstGame
                     // Y is flipped so y_rel grows upward, while row 0 sits at the top of the
                     // texture.
                     int y_rel = center - y;
-                    bool on = false;
                     Color to_draw_pixel;
-                    on = is_on(x_rel, y_rel, r_in, center);
+                    bool on = is_on(x_rel, y_rel, r_in, r_out);
                     if (on)
-                        to_draw_pixel = new Color(255, 0, 0, 255);
+                        to_draw_pixel = Color.Red;
                     else
-                        to_draw_pixel = new Color(0, 0, 0, 0);
+                        to_draw_pixel = Color.Transparent;
                     // Color data is row-major, so the row index y is multiplied by the width.
                     colorData[y * width + x] = to_draw_pixel;
                 }
@@ -108,9 +103,8 @@ namespace MyFirstGame
             // first.
             if (texture != null)
                 texture.Dispose();
-            Texture2D proceduralTexture = texture = create_texture(scale);
-            Color c = new Color(255, 255, 255);
-            s_b.Draw(proceduralTexture, pos, c);
+            texture = create_texture(scale);
+            s_b.Draw(texture, pos, Color.White);
         }
 
         /// <summary>
@@ -135,10 +129,9 @@ namespace MyFirstGame
             {
                 line_angle = -Math.Acos(thrust_y / r);
             }
-            Color color = new Color(178, 34, 34);
-            
+
             // Subtracting pi turns the sprite so the line points opposite to the thrust vector.
-            s_b.Draw(this.whiteline_texture, this.center, null, color, (float)line_angle-((float)Math.PI), origin, size, SpriteEffects.None, 0);
+            s_b.Draw(this.whiteline_texture, this.center, null, Color.Firebrick, (float)line_angle-((float)Math.PI), origin, size, SpriteEffects.None, 0);
         }
 
     }
