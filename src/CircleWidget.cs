@@ -170,7 +170,7 @@ namespace MyFirstGame
             // line.
             float speed_ratio = speed.Length() * 10.0f;
 
-            Vector2 temp_vec = new Vector2(speed_ratio, 1);
+            Vector2 line_scale = new Vector2(speed_ratio, 1);
             Vector2 line_offset = new Vector2(0, 8);
 
             float x = speed.X;
@@ -188,7 +188,7 @@ namespace MyFirstGame
             }
             // Rotated by the speed's angle minus a quarter turn, since the unrotated line points
             // along x.
-            s_b.Draw(redline_texture, center, null, Color.White, (float)angle - (float)Math.PI / 2, line_offset, temp_vec, SpriteEffects.None, 1);
+            s_b.Draw(redline_texture, center, null, Color.White, (float)angle - (float)Math.PI / 2, line_offset, line_scale, SpriteEffects.None, 1);
         }
 
         public void draw_thrust(SpriteBatch s_b, Vector2 thrust)
@@ -198,7 +198,7 @@ namespace MyFirstGame
             double r = thrust.Length();
 
             // A thrust of 500 stretches the line by 100 times its texture height.
-            Vector2 temp_vec = new Vector2(0.7f, 100.0f * (float)r / 500);
+            Vector2 line_scale = new Vector2(0.7f, 100.0f * (float)r / 500);
             Vector2 line_offset = new Vector2(whiteline_texture.Width / 2, whiteline_texture.Height / 2);
             double angle;
 
@@ -211,7 +211,7 @@ namespace MyFirstGame
                 angle = -Math.Acos(y / r);
             }
 
-            s_b.Draw(whiteline_texture, center, null, Color.Yellow, (float)angle - (float)Math.PI, line_offset, temp_vec, SpriteEffects.None, 0.0f);
+            s_b.Draw(whiteline_texture, center, null, Color.Yellow, (float)angle - (float)Math.PI, line_offset, line_scale, SpriteEffects.None, 0.0f);
         }
     }
 }

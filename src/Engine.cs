@@ -48,11 +48,11 @@ namespace MyFirstGame
             power = power_fraction*max_power;
             is_on = false;
 
-            float y1 = screen_height - button_offset;
+            float edit_area_bottom = screen_height - button_offset;
             // 2 world units span 480 px, so 240 px per unit, and pos.X = 0 lands at x = 240.
             float x_pos = ((scaled_width / 2) + this.pos.X) * screen_width / scaled_width;
             // 3.333 units span 800 px, which is also 240 px per unit.
-            float y_pos = y1 - (this.pos.Y * screen_height / scaled_height) - (screen_height / 2) + 240 - 80;
+            float y_pos = edit_area_bottom - (this.pos.Y * screen_height / scaled_height) - (screen_height / 2) + 240 - 80;
 
             screen_pos = new Vector2(x_pos, y_pos);
 
@@ -115,9 +115,9 @@ namespace MyFirstGame
         /// </summary>
         public Vector2 get_screen_pos()
         {
-            float y1 = screen_height - button_offset;
+            float edit_area_bottom = screen_height - button_offset;
             float x_pos = ((scaled_width / 2) + this.pos.X) * screen_width / scaled_width;
-            float y_pos = y1 - (this.pos.Y * screen_height / scaled_height) - (screen_height / 2) + 240 - 80;
+            float y_pos = edit_area_bottom - (this.pos.Y * screen_height / scaled_height) - (screen_height / 2) + 240 - 80;
 
             screen_pos = new Vector2(x_pos, y_pos);
 

@@ -101,7 +101,7 @@ namespace MyFirstGame
             // A portrait 480 by 800 window, matching the screen size assumed in Mode.
             InitGraphicsMode(480, 800);
             IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication();
-            Vector2 position = new Vector2(0.0f, -0.0f);
+            Vector2 cg = new Vector2(0.0f, -0.0f);
 
             // Any failure to open or parse the save, including a missing file, falls back to the
             // default layout and scores.
@@ -128,7 +128,7 @@ namespace MyFirstGame
                                                       dir,
                                                       power_fraction,
                                                       button_offset,
-                                                      position);
+                                                      cg);
                             this.engines.Add(engine);
                         }
                         for (int i = 0; i < 8; i++)
@@ -146,17 +146,17 @@ namespace MyFirstGame
                 // Default layout: two engines at dir 0 and power 0.3, then a pair at dir -90 and
                 // 90 with power 0.2; only the last X and Y set before each Add take effect.
                 Vector2 pos = new Vector2(-0.65f, -0.4f);
-                engines.Add(new Engine(pos, 0, 0.3f, button_offset, position));
+                engines.Add(new Engine(pos, 0, 0.3f, button_offset, cg));
                 pos.X = 0.65f;
-                engines.Add(new Engine(pos, 0, 0.3f, button_offset, position));
+                engines.Add(new Engine(pos, 0, 0.3f, button_offset, cg));
                 pos.X = 0.8f;
                 pos.Y = 0.4f;
                 pos.X = -0.8f;
                 pos.X = 0.6f;
                 pos.Y = -0.0f;
-                engines.Add(new Engine(pos, -90, 0.2f, button_offset, position));
+                engines.Add(new Engine(pos, -90, 0.2f, button_offset, cg));
                 pos.X = -0.6f;
-                engines.Add(new Engine(pos, 90, 0.2f, button_offset, position));
+                engines.Add(new Engine(pos, 90, 0.2f, button_offset, cg));
 
                 for (int i = 0; i < 8; i++)
                 {

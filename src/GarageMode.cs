@@ -22,7 +22,7 @@ namespace MyFirstGame
         /// Keeps references to the shared mode and engine lists, so engines added or removed here
         /// are seen by every other holder of that list.
         /// </summary>
-        new public void LoadContent(GraphicsDevice GraphicsDevice, ContentManager Content, List<Mode> modes, List<Engine> engines)
+        public void LoadContent(GraphicsDevice GraphicsDevice, ContentManager Content, List<Mode> modes, List<Engine> engines)
         {
             this.modes = modes;
             
@@ -429,7 +429,7 @@ namespace MyFirstGame
             }
 
             Vector2 cp = Vector2.Zero;
-            Vector2 cp2 = new Vector2(50, 20);
+            Vector2 used_thrust_pos = new Vector2(50, 20);
             // Shows the unused share as a whole percentage padded to three digits, for example
             // 0.35 used gives "065".
             string used_thrust_text = ((1 - used_thrust) * 100).ToString("F0");
@@ -442,7 +442,7 @@ namespace MyFirstGame
                 c = Color.DarkOrange;
             else
                 c = Color.LightBlue;
-            spriteBatch.DrawString(Font1, used_thrust_text, cp2, c, 0, cp, 0.5f, SpriteEffects.None, 0.5f);
+            spriteBatch.DrawString(Font1, used_thrust_text, used_thrust_pos, c, 0, cp, 0.5f, SpriteEffects.None, 0.5f);
 
             // setOutput sets s and the colour c as a side effect, so each DrawString must come
             // straight after its setOutput call.
@@ -450,17 +450,17 @@ namespace MyFirstGame
             spriteBatch.DrawString(Font1, s, FontPos, c, 0, cp, 0.8f, SpriteEffects.None, 0.5f);
 
             setOutput(cur_engine.pos.Y * 100);
-            Vector2 Offset4 = new Vector2(120, 0);
-            spriteBatch.DrawString(Font1, s, FontPos + 3 * Offset4, c, 0, cp, 0.8f, SpriteEffects.None, 0.5f);
+            Vector2 column_offset = new Vector2(120, 0);
+            spriteBatch.DrawString(Font1, s, FontPos + 3 * column_offset, c, 0, cp, 0.8f, SpriteEffects.None, 0.5f);
 
             setOutput(cur_engine.get_rot_angle() * 180 / Math.PI);
-            spriteBatch.DrawString(Font1, s, FontPos + Offset4, c, 0, cp, 0.8f, SpriteEffects.None, 0.5f);
+            spriteBatch.DrawString(Font1, s, FontPos + column_offset, c, 0, cp, 0.8f, SpriteEffects.None, 0.5f);
 
 
             // Power shown as a percentage of the engine's maximum power.
             double power_fraction = cur_engine.power / cur_engine.max_power * 100;
             setOutput(power_fraction);
-            spriteBatch.DrawString(Font1, s, FontPos + 2*Offset4, Color.Orange, 0, cp, 0.8f, SpriteEffects.None, 0.5f);
+            spriteBatch.DrawString(Font1, s, FontPos + 2*column_offset, Color.Orange, 0, cp, 0.8f, SpriteEffects.None, 0.5f);
 
             Vector2 engine_origin = new Vector2(45, 45);
 

@@ -64,17 +64,17 @@ namespace MyFirstGame
             buttons.Add(tracks_button);
             buttons.Add(garage_button);
 
-            double x = screen_height - button_offset;
-            double y = (double)50;
+            double edit_area_bottom = screen_height - button_offset;
+            float cross_size = 50;
 
-            float xs = (float)((scaled_width / 2.0 + cg.X)
+            float cg_x = (float)((scaled_width / 2.0 + cg.X)
                                     * screen_width / scaled_width);
-            float ys = (float)(x - cg.Y * screen_width / scaled_width
+            float cg_y = (float)(edit_area_bottom - cg.Y * screen_width / scaled_width
                                 - screen_width / 2.0);
 
-            cg_screen_pos = new Vector2(xs, ys);
+            cg_screen_pos = new Vector2(cg_x, cg_y);
 
-            Vector2 center = new Vector2((int)y / 2, (int)y / 2);
+            Vector2 center = new Vector2(cross_size / 2, cross_size / 2);
             cross_texture_pos = cg_screen_pos - center;
 
             current_pos = new Vector2(0f, 0f);
@@ -376,13 +376,13 @@ namespace MyFirstGame
             double w = game_states[now].rot_speed / 0.25;
             double torque_meter = (get_current_torque() / 1000) *
                                   (2 * Math.PI);
-            Vector2 CENTER = new Vector2(cross_texture.Width / 2, 0);
+            Vector2 cross_origin = new Vector2(cross_texture.Width / 2, 0);
 
             circle_widget.Draw(spriteBatch, w,
                                torque_meter, game_states[now].speed, current_thrust, (float)game_states[now].rot_angle);
             spriteBatch.Draw(cross_texture, cg_screen_pos,
                 null, Color.White, (float)game_states[now].rot_angle,
-                        CENTER, Vector2.One,
+                        cross_origin, Vector2.One,
                 SpriteEffects.None, 1);
             Vector2 button_pos = new Vector2(0, 716.0f);
 
